@@ -1,0 +1,8 @@
+using System.Net.Sockets;
+
+namespace eDummy.Common
+{
+    class UDPHelper
+    {
+    }
+}
