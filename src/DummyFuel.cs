@@ -62,6 +62,7 @@ namespace eDummy.Common
 
         public static DateTime SetSystemTime(DateTime dateTime)
         {
+            BashHelper.ExecuteCommand("date -s '" + dateTime.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'").Wait();
             return System.DateTime.Now;
         }
 
