@@ -65,7 +65,6 @@ namespace eDummy.Common.Tests
         [InlineData("estation'; echo ran; '")]
         public void RestartServiceRefusesABadUnitNameAndRunsNothing(string service)
         {
-            token = Guid.Empty;
             Assert.Throws<ArgumentException>(() => BashHelper.RestartService(service));
 
             Assert.Empty(output);
