@@ -42,7 +42,7 @@ namespace eDummy.Common
         /// <returns></returns>
         public static string MD5(string clearText)
         {
-            MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
+            using MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
             byte[] hash = System.Text.Encoding.Default.GetBytes(clearText);
             return BitConverter.ToString(x.ComputeHash(hash)).Replace("-", "");
         }

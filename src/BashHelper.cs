@@ -59,7 +59,7 @@ namespace eDummy.Common
 
         public static string ExecuteCommandWithReturn(string command)
         {
-            var proc = new Process
+            using var proc = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -73,8 +73,9 @@ namespace eDummy.Common
             };
 
             proc.Start();
+            var stderrTask = proc.StandardError.ReadToEndAsync();
             var stdout = proc.StandardOutput.ReadToEnd();
-            var stderr = proc.StandardError.ReadToEnd();
+            var stderr = stderrTask.Result;
             proc.WaitForExit();
 
             if (string.IsNullOrEmpty(stderr))

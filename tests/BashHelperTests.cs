@@ -45,10 +45,14 @@ namespace eDummy.Common.Tests
         }
 
         [Fact]
-        public void ExecuteCommandWithReturnGivesStdoutOrElseStderr()
+        public async Task ExecuteCommandWithReturnGivesStdoutOrElseStderr()
         {
             Assert.Equal("out\n", BashHelper.ExecuteCommandWithReturn("echo out"));
             Assert.Equal("bad\n", BashHelper.ExecuteCommandWithReturn("echo out; echo bad >&2"));
+
+            // More on stderr than its pipe holds, written before stdout closes.
+            var full = Task.Run(() => BashHelper.ExecuteCommandWithReturn("printf %100000s bad >&2; echo out"));
+            Assert.Equal(100000, (await full.WaitAsync(TimeSpan.FromSeconds(20))).Length);
         }
 
         [Fact]
