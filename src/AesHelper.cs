@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Security.Cryptography;
-using System.Text;
 
 namespace eDummy.Common
 {
@@ -42,9 +41,8 @@ namespace eDummy.Common
         /// <returns></returns>
         public static string MD5(string clearText)
         {
-            using MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
-            byte[] hash = System.Text.Encoding.Default.GetBytes(clearText);
-            return BitConverter.ToString(x.ComputeHash(hash)).Replace("-", "");
+            using MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+            return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.Default.GetBytes(clearText))).Replace("-", "");
         }
     }
 }
