@@ -16,9 +16,9 @@ namespace eDummy.Common
         {
             var sb = new StringBuilder();
             var bytes = GetMacAddress(adapter).GetAddressBytes();
-            foreach (var byte_ in bytes)
+            foreach (var addressByte in bytes)
             {
-                sb.Append(byte_.ToString("X2"));
+                sb.Append(addressByte.ToString("X2"));
                 if (colon)
                     sb.Append(':');
             }
